@@ -171,6 +171,10 @@ namespace NAVEnhancedNote
             this.formFunctionPointer += new functioncall(Replicate);
             MyNotesList.userFunctionPointer = functionCallHandler;
             CloseNote();
+            // Polling stops while the control is out of its window and starts again when it is
+            // back, so a closed host no longer keeps the control alive.
+            this.Unloaded += (sender, e) => { if (timer != null) timer.Stop(); };
+            this.Loaded += (sender, e) => { if (timer != null) timer.Start(); };
         }
 
         /// <summary>
@@ -317,7 +321,7 @@ namespace NAVEnhancedNote
             }
         }
 
-        private static bool isRunning;
+        private bool isRunning;
 
         public void AddNote(NAVRecordLink note)
         {

@@ -186,6 +186,7 @@ namespace NodeList
                 {
                     Members.Add(name.ToString());
                 }
+                dr.Dispose();
             }
             if (HasChildern == false)
             {
@@ -194,6 +195,7 @@ namespace NodeList
                     Members.Add(name.ToString());
                 }
             }
+            Grp.Dispose();
             Members.Sort();
             foreach (string Member in Members)
             {
@@ -228,6 +230,7 @@ namespace NodeList
                 {
                     Members.Add(name.ToString());
                 }
+                dr.Dispose();
             }
             if (HasChildern == false)
             {
@@ -236,6 +239,7 @@ namespace NodeList
                     Members.Add(name.ToString());
                 }
             }
+            Grp.Dispose();
             Members.Sort();
             foreach (string Member in Members)
             {

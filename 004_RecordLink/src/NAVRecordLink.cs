@@ -32,14 +32,17 @@ namespace RecordLink
             _note = note;
             _page = page;
             _linkID = linkID;
-            // The parameter URL shadows the property here, so these two lines rewrite only the
-            // local copy before it is stored in _URL. IndexOf returns -1 when "runpage?" is
-            // absent, and Substring(-1) then throws, so a source address must contain it; a null
-            // address throws too.
-            URL = "dynamicsnav://///" + URL.Substring(URL.IndexOf("runpage?"));
-            // Every space becomes '&', so a space inside a value would split it into a new query
-            // parameter.
-            _URL = URL.Replace(' ', '&');
+            // The parameter URL shadows the property here, so these lines rewrite only the local
+            // copy before it is stored in _URL. Only an address holding "runpage?" is rewritten to
+            // the client's link; any other address, or null, is kept as it is.
+            if (URL != null && URL.Contains("runpage?"))
+            {
+                URL = "dynamicsnav://///" + URL.Substring(URL.IndexOf("runpage?"));
+                // Every space becomes '&', so a space inside a value would split it into a new
+                // query parameter.
+                URL = URL.Replace(' ', '&');
+            }
+            _URL = URL;
             _parentLinkID = pid;
             _rtfNote = rtfNote;
             children = new List<string>();

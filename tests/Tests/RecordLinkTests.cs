@@ -14,6 +14,17 @@ namespace Tests
             Assert.Equal("dynamicsnav://///runpage?page=21&bookmark=23;ABC", link.URL);
         }
 
+        [Theory]
+        [InlineData("https://example.com/prices.pdf")]
+        [InlineData(@"C:\Shared Notes\call.txt")]
+        [InlineData(null)]
+        public void KeepsAnAddressWithoutTheRunPageMarker(string address)
+        {
+            NAVRecordLink link = new NAVRecordLink("anna", "bert", "", "", "", "7", address, "", "");
+
+            Assert.Equal(address, link.URL);
+        }
+
         [Fact]
         public void AddChildKeepsChildrenUnique()
         {
