@@ -353,7 +353,7 @@ namespace NAVEnhancedNote
             SendToComboBox.ItemsSource = userList;
         }
 
-        private void textBox1_LostFocus(object sender, RoutedEventArgs e)
+        private void NotesTextbox_LostFocus(object sender, RoutedEventArgs e)
         {
             if (NotesTextbox.Text == "")
             {
@@ -373,12 +373,12 @@ namespace NAVEnhancedNote
             }
         }
 
-        private void richTextBox1_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
+        private void NewNoteTextBox_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
         {
             NewNoteTextBox.TextDecorations = TextDecorations.Underline;
         }
 
-        private void richTextBox1_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
+        private void NewNoteTextBox_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e)
         {
             NewNoteTextBox.TextDecorations = null;
         }
@@ -515,7 +515,7 @@ namespace NAVEnhancedNote
         /// Modeless keyboard interop lets the WPF window get keyboard input when hosted from
         /// Windows Forms.
         /// </summary>
-        private void button1_Click(object sender, RoutedEventArgs e)
+        private void AdvancedButton_Click(object sender, RoutedEventArgs e)
         {
             try
             {
