@@ -174,11 +174,11 @@ namespace NodeList
             string Name = "";
             DirectoryEntry Grp = new DirectoryEntry(string.Format("LDAP://<SID={0}>",_user.SID));
             PropertyCollection Props = Grp.Properties;
-            bool HasChildern = false;
+            bool HasChildren = false;
             List<string> Members = new List<string>();
             foreach (object Prop in Props["member"])
             {
-                HasChildern = true;
+                HasChildren = true;
                 DirectoryEntry dr = new DirectoryEntry("LDAP://" + Prop.ToString());
 
 
@@ -188,7 +188,7 @@ namespace NodeList
                 }
                 dr.Dispose();
             }
-            if (HasChildern == false)
+            if (HasChildren == false)
             {
                 foreach (object name in Props["CN"])
                 {
@@ -218,21 +218,20 @@ namespace NodeList
             string Name = "";
             DirectoryEntry Grp = new DirectoryEntry(string.Format("LDAP://<SID={0}>",_user.SID));
             PropertyCollection Props = Grp.Properties;
-            bool HasChildern = false;
+            bool HasChildren = false;
             List<string> Members = new List<string>();
             foreach (object Prop in Props["member"])
             {
-                HasChildern = true;
+                HasChildren = true;
                 DirectoryEntry dr = new DirectoryEntry("LDAP://" + Prop.ToString());
 
-                PropertyCollection theMemebr = dr.Properties;
                 foreach (object name in dr.Properties["sAMAccountName"])
                 {
                     Members.Add(name.ToString());
                 }
                 dr.Dispose();
             }
-            if (HasChildern == false)
+            if (HasChildren == false)
             {
                 foreach (object name in Props["sAMAccountName"])
                 {
