@@ -183,10 +183,10 @@ namespace NAVEnhancedNote
         /// </summary>
         public void Start()
         {
-            _bw = new System.ComponentModel.BackgroundWorker();
+            _bw = new BackgroundWorker();
             _bw.WorkerReportsProgress = false;
             _bw.WorkerSupportsCancellation = false;
-            _bw.DoWork += new System.ComponentModel.DoWorkEventHandler(bw_DoWork);
+            _bw.DoWork += new DoWorkEventHandler(bw_DoWork);
             lastRunTime = DateTime.Now;
             timer = new Timer();
             timer.Interval = 500;
@@ -202,8 +202,7 @@ namespace NAVEnhancedNote
                 isRunning = true;
                 // Invoke blocks the worker until the check finishes on the UI thread, so isRunning
                 // stays true for the whole check.
-                Dispatcher.Invoke(DispatcherPriority.ApplicationIdle, (Action)(() => CheckForNewNotes()
-                     ));
+                Dispatcher.Invoke(DispatcherPriority.ApplicationIdle, (Action)(() => CheckForNewNotes()));
                 isRunning = false;
             }
             catch (Exception ex)
@@ -221,7 +220,7 @@ namespace NAVEnhancedNote
                     return;
                 }
 
-                { _bw.RunWorkerAsync(); }
+                _bw.RunWorkerAsync();
             }
             catch (Exception ex)
             {
@@ -451,9 +450,8 @@ namespace NAVEnhancedNote
                 ObservableNodeList newList = new ObservableNodeList();
                 foreach (Node item in list)
                 {
-                    Node n = item;
-                    n.IsSelected = false;
-                    newList.Add(n);
+                    item.IsSelected = false;
+                    newList.Add(item);
                 }
                 SendToComboBox.ItemsSource = newList;
             }
