@@ -35,9 +35,10 @@ namespace RecordLink
             // The parameter URL shadows the property here, so these lines rewrite only the local
             // copy before it is stored in _URL. Only an address holding "runpage?" is rewritten to
             // the client's link; any other address, or null, is kept as it is.
-            if (URL != null && URL.Contains("runpage?"))
+            int runPageStart = URL == null ? -1 : URL.IndexOf("runpage?");
+            if (runPageStart >= 0)
             {
-                URL = "dynamicsnav://///" + URL.Substring(URL.IndexOf("runpage?"));
+                URL = "dynamicsnav://///" + URL.Substring(runPageStart);
                 // Every space becomes '&', so a space inside a value would split it into a new
                 // query parameter.
                 URL = URL.Replace(' ', '&');
